@@ -12,7 +12,6 @@ public class KeyboardMapTests
         Assert.Equal("привет, мир", Map.Convert("ghbdtn? vbh", Language.English, Language.Russian));
         Assert.Equal("Hello", Map.Convert("Руддщ", Language.Russian, Language.English));
         Assert.Equal("שלום", Map.Convert("akuo", Language.English, Language.Hebrew));
-        Assert.Equal("привет", new LanguageDetector().ConvertTo("ghbdtn", Language.Russian));
     }
 
     [Fact]

@@ -8,6 +8,10 @@ public class LanguageDetectorTests
     private static readonly LanguageDetector Detector = new();
 
     [Fact]
+    public void ConvertToTakesTheSourceFromTheScript() =>
+        Assert.Equal("привет", Detector.ConvertTo("ghbdtn", Language.Russian));
+
+    [Fact]
     public void DetectsAConfidentSwitchAndKeepsCorrectText()
     {
         var detection = Detector.Detect("ghbdtn vbh");
