@@ -48,7 +48,7 @@ public static class CaseConverter
             if (element.Any(char.IsLetter))
                 capitalizeNext = false;
 
-            if (element == "!" || element == "?" || element == "\n")
+            if (element == "!" || element == "?" || element == "\n" || element == "\r\n")
                 capitalizeNext = true;
 
             if (element == "." && IsSentenceEnd(lower, index))

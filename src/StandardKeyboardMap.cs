@@ -15,7 +15,7 @@ public sealed class StandardKeyboardMap : IKeyboardMap
     private const string Hebrew = "/'קראטוןםפ][שדגכעיחלךף,זסבהנמצתץ.";
     private const string EnglishShift = "QWERTYUIOP{}ASDFGHJKL:\"ZXCVBNM<>?";
     private const string RussianShift = "ЙЦУКЕНГШЩЗХЪФЫВАПРОЛДЖЭЯЧСМИТЬБЮ,";
-    private const string HebrewShift = "QWERTYUIOP}{ASDFGHJKL:\"ZXCVBNM><.";
+    private const string HebrewShift = "QWERTYUIOP}{ASDFGHJKL:\"ZXCVBNM><?";
 
     private static string Keys(Language language, bool shift) => language switch
     {

@@ -15,7 +15,7 @@ public class CaseConverterTests
     [Fact]
     public void SentenceModeStartsSentencesOnlyAtRealEnds()
     {
-        Assert.Equal("A! B? C\nD", CaseConverter.Convert("a! b? c\nd", CaseMode.Sentence));
+        Assert.Equal("A! B? C\nD\r\nE", CaseConverter.Convert("a! b? c\nd\r\ne", CaseMode.Sentence));
         Assert.Equal("See mr. smith, г. москва, j. doe, 3.14 ok",
             CaseConverter.Convert("see mr. smith, г. москва, j. doe, 3.14 ok", CaseMode.Sentence));
         Assert.Equal("\"3 Cats\" sat", CaseConverter.Convert("\"3 cats\" sat", CaseMode.Sentence));

@@ -11,7 +11,8 @@ public class KeyboardMapTests
     {
         Assert.Equal("привет, мир", Map.Convert("ghbdtn? vbh", Language.English, Language.Russian));
         Assert.Equal("Hello", Map.Convert("Руддщ", Language.Russian, Language.English));
-        Assert.Equal("שלום", Map.Convert("akuo", Language.English, Language.Hebrew));
+        Assert.Equal("שלום?", Map.Convert("akuo?", Language.English, Language.Hebrew));
+        Assert.Equal(",", Map.Convert("?", Language.Hebrew, Language.Russian));
     }
 
     [Fact]
