@@ -47,7 +47,7 @@ public sealed class LanguageDetector
         // never converted.
         if (automaticTyping && (ShouldPreserve(text, origin) || IsProtected(text))) confident = false;
         return new Detection(text, best, candidates, confident,
-            confident ? $"{Languages.Code(origin)} → {Languages.Code(best.Target)}" : "Неоднозначно — исходный текст сохранён");
+            confident ? $"{origin.Code()} → {best.Target.Code()}" : "Неоднозначно — исходный текст сохранён");
     }
     public string ConvertTo(string text, Language target, Language? source = null)
         => _map.Convert(text, source ?? Languages.DetectScript(text) ?? Language.English, target);
