@@ -114,7 +114,7 @@ public sealed class LanguageDetector
                 // Apostrophes and the geresh and gershayim marks are allowed alongside the
                 // language's own letters.
                 if (word.Length == 0 || word.Any(c => Languages.Of(c) != language &&
-                    c is not ('\'' or '׳') && c != '״')) continue;
+                    c is not ('\'' or '׳' or '״'))) continue;
                 // Duplicate entries keep the highest frequency.
                 _words[word] = Math.Max(_words.GetValueOrDefault(word), frequency);
                 var padded = "^" + word + "$";
@@ -142,7 +142,7 @@ public sealed class LanguageDetector
             {
                 letters += token.Count(char.IsLetter);
                 if (token.Any(c => Languages.Of(c) != _language &&
-                    c is not ('\'' or '׳') && c != '״'))
+                    c is not ('\'' or '׳' or '״')))
                 {
                     // A token with letters from another script costs a flat 15.
                     value -= 15;
