@@ -83,8 +83,7 @@ public static class CaseConverter
             return false;
 
         // The text is already lower-cased, so the abbreviation list only needs lower-case entries.
-        var match = Regex.Match(text[..index], @"[\p{L}]+$");
-        var before = match.Value;
+        var before = Regex.Match(text[..index], @"[\p{L}]+$").Value;
 
         var next = index + 1 < text.Length ? text[index + 1] : '\0';
 

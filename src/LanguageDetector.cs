@@ -213,8 +213,7 @@ public sealed class LanguageDetector
                     // Handles doubled final consonants, e.g. "stopping" to "stopp" to "stop".
                     if (stem.Length > 4 && stem[^1] == stem[^2])
                     {
-                        var withoutDouble = stem[..^1];
-                        if (Known(withoutDouble)) return true;
+                        if (Known(stem[..^1])) return true;
                     }
                 }
             }
